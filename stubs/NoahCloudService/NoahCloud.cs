@@ -14,7 +14,7 @@ using Action = NoahServerPublic.Model.Action;
 
 namespace NoahCloudService
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, IncludeExceptionDetailInFaults = true)]
     public class NoahCloud : INoahCloudService
     {
         public Dictionary<string, string> Users = new Dictionary<string, string>();

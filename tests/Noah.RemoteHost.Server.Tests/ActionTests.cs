@@ -56,7 +56,7 @@ namespace Noah.RemoteHost.Server.Tests
             var action = Gateway.NewAction(Ctx, patient.Id, Act(10));
 
             Assert.Equal(11, Gateway.GetAction(Ctx, patient.Id, action.SessionId, action.Id, 11).DataType);
-            Assert.Throws<FaultException>(() => Gateway.GetAction(Ctx, patient.Id, action.SessionId, action.Id, 21));
+            Assert.ThrowsAny<FaultException>(() => Gateway.GetAction(Ctx, patient.Id, action.SessionId, action.Id, 21));
             Assert.Equal(new[] { "10>11", "20>21" }, Gateway.GetActionconverters(Ctx).Select(c => c.FromDataType + ">" + c.ToDataType));
         }
 
@@ -96,7 +96,7 @@ namespace Noah.RemoteHost.Server.Tests
 
             Assert.Equal(date, Gateway.GetSession(Ctx, patient.Id, action.SessionId).CreateDate);
             Assert.Equal(2, Gateway.GetSessions(Ctx, patient.Id).Count);
-            Assert.Throws<FaultException>(() => Gateway.AddNonCurrentAction(Ctx, patient.Id, DateTime.Now.ToString("o"), Act(10)));
+            Assert.ThrowsAny<FaultException>(() => Gateway.AddNonCurrentAction(Ctx, patient.Id, DateTime.Now.ToString("o"), Act(10)));
         }
 
         [Fact]

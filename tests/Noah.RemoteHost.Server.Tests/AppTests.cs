@@ -40,7 +40,7 @@ namespace Noah.RemoteHost.Server.Tests
             Assert.Equal(2, Gateway.GetMobileModuleAppPermissions(Ctx, 1).Count);
 
             Gateway.UnregisterApp(Ctx, 1);
-            Assert.Throws<FaultException>(() => Gateway.GetMobileModuleAppPermissions(Ctx, 1));
+            Assert.ThrowsAny<FaultException>(() => Gateway.GetMobileModuleAppPermissions(Ctx, 1));
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace Noah.RemoteHost.Server.Tests
         [Fact]
         public void CloudFaultReachesTheCallerAndTheNextCallWorks()
         {
-            Assert.Throws<FaultException>(() => Gateway.GetPatient(Ctx, -1));
+            Assert.Contains("Unknown patient -1", Assert.ThrowsAny<FaultException>(() => Gateway.GetPatient(Ctx, -1)).Message);
             Assert.Equal("admin", Gateway.GetUser(Ctx, true).UserName);
         }
     }

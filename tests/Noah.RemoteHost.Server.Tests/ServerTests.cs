@@ -22,7 +22,7 @@ namespace Noah.RemoteHost.Server.Tests
             var first = Gateway.NewNotification(Ctx, patient.Guid, new Model.Notification { Category = "Alert", Message = "check" });
             var second = Gateway.NewNotification(Ctx, patient.Guid, new Model.Notification { Category = "Reminder", Message = "visit" });
             Assert.NotEqual(first.Guid, second.Guid);
-            Assert.Throws<FaultException>(() => Gateway.NewNotification(Ctx, patient.Guid, new Model.Notification { Category = "Spam" }));
+            Assert.ThrowsAny<FaultException>(() => Gateway.NewNotification(Ctx, patient.Guid, new Model.Notification { Category = "Spam" }));
         }
 
         [Fact]
