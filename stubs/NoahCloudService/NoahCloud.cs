@@ -88,10 +88,17 @@ namespace NoahCloudService
 
         Session Session(int patientId, int sessionId) => Find(sessions, s => s.Id == sessionId && s.PatientId == patientId, "session " + sessionId);
 
-        Action Action(int patientId, int sessionId, int actionId) =>
-            Find(actions, a => a.Id == actionId && a.SessionId == Session(patientId, sessionId).Id, "action " + actionId);
+        Action Action(int patientId, int sessionId, int actionId)
+        {
+            var session = Session(patientId, sessionId);
+            return Find(actions, a => a.Id == actionId && a.SessionId == session.Id, "action " + actionId);
+        }
 
-        List<Action> ActionsOf(int patientId) => actions.Where(a => sessions.Any(s => s.Id == a.SessionId && s.PatientId == Patient(patientId).Id)).ToList();
+        List<Action> ActionsOf(int patientId)
+        {
+            var sessionIds = GetSessions(null, patientId).Select(s => s.Id).ToList();
+            return actions.Where(a => sessionIds.Contains(a.SessionId)).ToList();
+        }
 
         /// <summary>Stores an action in the patient's session of that date, made on first use.</summary>
         Action AddAction(int patientId, DateTime date, Action action)
@@ -168,12 +175,19 @@ namespace NoahCloudService
             return new PatientSearch { Patients = Page(found, page, pageSize), Total = found.Count };
         }
 
-        public List<Session> GetSessions(Model.noc_context ctx, int patientId) => sessions.Where(s => s.PatientId == Patient(patientId).Id).ToList();
+        public List<Session> GetSessions(Model.noc_context ctx, int patientId)
+        {
+            var patient = Patient(patientId);
+            return sessions.Where(s => s.PatientId == patient.Id).ToList();
+        }
 
         public Session GetSession(Model.noc_context ctx, int patientId, int sessionId) => Session(patientId, sessionId);
 
-        public List<Action> GetActions(Model.noc_context ctx, int patientId, int sessionId) =>
-            actions.Where(a => a.SessionId == Session(patientId, sessionId).Id).ToList();
+        public List<Action> GetActions(Model.noc_context ctx, int patientId, int sessionId)
+        {
+            var session = Session(patientId, sessionId);
+            return actions.Where(a => a.SessionId == session.Id).ToList();
+        }
 
         public List<Action> GetActionsForPatient(Model.noc_context ctx, int patientId) => ActionsOf(patientId);
 
