@@ -49,7 +49,7 @@ namespace Privevex.Noah.RemoteHost.Server
             if (endpoint.Endpoints[0].Binding == null)
                 throw new ConfigurationErrorsException("No binding specified for the end point");
 
-            var selectedBinding = new[] { bindings }.Where(x => x.Name == endpoint.Endpoints[0].Binding).ToList();
+            var selectedBinding = new[] { bindings }.Where(x => x.Name == endpoint.Endpoints[0].BindingConfiguration).ToList();
 
             // if we didn't find the binding then we're not going to start up
             if (selectedBinding.Count != 1)
@@ -140,7 +140,7 @@ namespace Privevex.Noah.RemoteHost.Server
 
             else
             {
-                channel = new ChannelFactory<INoahCloudService>(EnumerateAllConfiguredBindings().Name).CreateChannel();
+                channel = factory.CreateChannel();
             }
 
             if (((ICommunicationObject)channel).State != CommunicationState.Opened && ((ICommunicationObject)channel).State != CommunicationState.Created)
