@@ -120,9 +120,7 @@ namespace Privevex.Noah.RemoteHost.Server
                 HostURL = HostURL.Replace(",", "/");
                 var point = new EndpointAddress(HostURL);
 
-                channel = new ChannelFactory<INoahCloudService>(bind, point).CreateChannel();
-
-                ((ICommunicationObject)channel).Open();
+                factory = new ChannelFactory<INoahCloudService>(bind, point);
 
                 credentials = factory.Credentials;
                 if (!String.IsNullOrEmpty(Properties.Settings.Default.ExternalEntityGUID))
@@ -136,6 +134,9 @@ namespace Privevex.Noah.RemoteHost.Server
 
                 credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.PeerOrChainTrust;
 
+                channel = factory.CreateChannel();
+
+                ((ICommunicationObject)channel).Open();
             }
 
             else
