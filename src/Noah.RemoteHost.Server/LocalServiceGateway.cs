@@ -35,21 +35,21 @@ namespace Privevex.Noah.RemoteHost.Server
         /// </summary>
         static ChannelFactory<INoahCloudService> GetChannelFactory()
         {
-            var bindings = EnumerateAllConfiguredBindings();
+            var binding = GetFirstBasicHttpBinding();
 
             // get the first CLIENT element from the config file, we only expect a single entry
-            var endpoint = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
+            var clientSection = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
 
-            if (endpoint.Endpoints.Count == 0)
+            if (clientSection.Endpoints.Count == 0)
                 throw new ConfigurationErrorsException("Cloud service endpoint is not specified in the configuration file");
 
-            var factory = new ChannelFactory<INoahCloudService>(endpoint.Endpoints[0].Name);
+            var factory = new ChannelFactory<INoahCloudService>(clientSection.Endpoints[0].Name);
 
             // now try to match what we find there with our config file
-            if (endpoint.Endpoints[0].Binding == null)
+            if (clientSection.Endpoints[0].Binding == null)
                 throw new ConfigurationErrorsException("No binding specified for the end point");
 
-            var selectedBinding = new[] { bindings }.Where(x => x.Name == endpoint.Endpoints[0].BindingConfiguration).ToList();
+            var selectedBinding = new[] { binding }.Where(x => x.Name == clientSection.Endpoints[0].BindingConfiguration).ToList();
 
             // if we didn't find the binding then we're not going to start up
             if (selectedBinding.Count != 1)
@@ -65,7 +65,7 @@ namespace Privevex.Noah.RemoteHost.Server
         /// Find the first basicHttpBinding in section "system.serviceModel/bindings"
         /// </summary>
         /// <returns>The first configured basicHttpBinding</returns>
-        static IBindingConfigurationElement EnumerateAllConfiguredBindings()
+        static IBindingConfigurationElement GetFirstBasicHttpBinding()
         {
             var section = ConfigurationManager.GetSection("system.serviceModel/bindings");
 
