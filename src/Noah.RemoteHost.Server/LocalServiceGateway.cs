@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.Security.Cryptography.X509Certificates;
 using Model = Privevex.Noah.Public.Model;
 using System.Configuration;
@@ -109,18 +108,13 @@ namespace Privevex.Noah.RemoteHost.Server
 
             credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.PeerOrChainTrust;
 
-            Object[] lArr = Helper.GetMainServerDetails();
-            string HostURL;
+            Object[] serverDetails = Helper.GetMainServerDetails();
 
-            if (Helper.CloudRef(lArr) != null)
+            if (Helper.CloudRef(serverDetails) != null)
             {
-                Binding bind = new BasicHttpBinding();
+                var hostUrl = Helper.CloudRef(serverDetails).Replace(",", "/");
 
-                HostURL = Helper.CloudRef(lArr);
-                HostURL = HostURL.Replace(",", "/");
-                var point = new EndpointAddress(HostURL);
-
-                factory = new ChannelFactory<INoahCloudService>(bind, point);
+                factory = new ChannelFactory<INoahCloudService>(new BasicHttpBinding(), new EndpointAddress(hostUrl));
 
                 credentials = factory.Credentials;
                 if (!String.IsNullOrEmpty(Properties.Settings.Default.ExternalEntityGUID))
